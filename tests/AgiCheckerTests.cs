@@ -48,31 +48,28 @@ namespace AGIdentify
             return output.ToString().Replace("\r\n", "\n");
         }
 
-        private static string Run(out int code, params string[] args)
+        private static (string, int) Run(params string[] args)
         {
-            int result = 0;
-            string printed = Capture(() => result = (int)typeof(game).Assembly.EntryPoint.Invoke(null, new object[] { args }));
-            code = result;
-            return printed;
+            int code = 0;
+            string printed = Capture(() => code = (int)typeof(game).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            return (printed, code);
         }
 
         [Fact]
         public void FolderPrintsTheReleaseOfItsListedFile()
         {
-            Assert.Equal("Alpha Quest\n1.0\n2.917\n1987", Run(out int code, "alpha"));
-            Assert.Equal(0, code);
-            Assert.Equal("Beta Quest\n2.0\n3.002.149\n1988", Run(out code, "beta"));
+            Assert.Equal(("Alpha Quest\n1.0\n2.917\n1987", 0), Run("alpha"));
+            Assert.Equal(("Beta Quest\n2.0\n3.002.149\n1988", 0), Run("beta"));
         }
 
         [Fact]
         public void ErrorPaths()
         {
-            Assert.Equal("No directory specified\n", Run(out int code));
-            Assert.Equal(1, code);
-            Assert.Equal("No AGI game found in specified directory.\n", Run(out code, "none"));
-            Assert.Equal("", Run(out code, "unknown"));
+            Assert.Equal(("No directory specified\n", 1), Run());
+            Assert.Equal(("No AGI game found in specified directory.\n", 0), Run("none"));
+            Assert.Equal(("", 0), Run("unknown"));
             File.Delete("sierragi.txt");
-            Assert.StartsWith("The file \"sierragi.txt\" not found.\n", Run(out code, "alpha"));
+            Assert.StartsWith("The file \"sierragi.txt\" not found.\n", Run("alpha").Item1);
         }
 
         [Fact]
