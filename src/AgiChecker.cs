@@ -26,16 +26,17 @@ namespace AGIdentify
         private List<string> gamefiles = new List<string>();
         private static string appEXE = new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
         /// <summary>
-        /// AbsolutePath percent-encodes spaces, so they are turned back before the path is shown to
-        /// the user.
+        /// AbsolutePath percent-encodes spaces and other characters, so they are turned back before
+        /// the path is read or shown to the user.
         /// </summary>
-        private static string appPath = Path.GetDirectoryName(appEXE).Replace("%20", " ");
+        private static string appPath = Uri.UnescapeDataString(Path.GetDirectoryName(appEXE));
         public AgiChecker()
         {
-            // The name is relative, so it is resolved against the current working directory.
-            if (File.Exists("sierragi.txt"))
+            // The list is read from the working directory, or else from the program's folder.
+            string listFile = File.Exists("sierragi.txt") ? "sierragi.txt" : Path.Combine(appPath, "sierragi.txt");
+            if (File.Exists(listFile))
             {
-                var s = File.ReadAllText("sierragi.txt");
+                var s = File.ReadAllText(listFile);
                 foreach (string t in s.Split(new[] {"\r\n", "\n"}, StringSplitOptions.None))
                 {
                     // Fields are name, version, interpreter, year, file and checksum; rows with

@@ -69,7 +69,16 @@ namespace AGIdentify
             Assert.Equal(("No AGI game found in specified directory.\n", 0), Run("none"));
             Assert.Equal(("", 0), Run("unknown"));
             File.Delete("sierragi.txt");
-            Assert.StartsWith("The file \"sierragi.txt\" not found.\n", Run("alpha").Item1);
+            string shipped = Path.Combine(AppContext.BaseDirectory, "sierragi.txt");
+            File.Move(shipped, shipped + ".hidden");
+            try
+            {
+                Assert.StartsWith("The file \"sierragi.txt\" not found.\n", Run("alpha").Item1);
+            }
+            finally
+            {
+                File.Move(shipped + ".hidden", shipped);
+            }
         }
 
         [Fact]
@@ -83,10 +92,10 @@ namespace AGIdentify
         }
 
         [Fact]
-        public void ShowGamesPrintsEveryShippedRelease()
+        public void ShowGamesPrintsEveryShippedReleaseFromAnyWorkingDirectory()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            var names = File.ReadAllLines("sierragi.txt").Select(line => line.Split(',')[0] + "\n");
+            File.Delete("sierragi.txt");
+            var names = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "sierragi.txt")).Select(line => line.Split(',')[0] + "\n");
             Assert.Equal(string.Concat(names), Capture(() => new AgiChecker().showGames()));
         }
     }
