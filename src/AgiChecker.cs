@@ -68,7 +68,7 @@ namespace AGIdentify
         /// </summary>
         public bool detect(string directory)
         {
-            int lenthevents = 0;
+            int matchedFiles = 0;
             try
             {
                 string[] userFiles = Directory.GetFiles(directory);
@@ -76,12 +76,12 @@ namespace AGIdentify
                 {
                     foreach (string file2 in userFiles)
                     {
-                        // Names compare case-insensitively; lenthevents counts every name match,
+                        // Names compare case-insensitively; matchedFiles counts every name match,
                         // whether or not a release is found, so it only tells whether any
                         // candidate file existed.
                         if (Path.GetFileName(file2).ToLower().Equals(file.ToLower()))
                         {
-                            lenthevents++;
+                            matchedFiles++;
                             game tempGame = matchHash(GetMD5HashFromFile(file2));
                             if (tempGame.name != null)
                             {
@@ -95,7 +95,7 @@ namespace AGIdentify
                         }
                     }
                 }
-                if (lenthevents == 0)
+                if (matchedFiles == 0)
                 {
                     Console.WriteLine("No AGI game found in specified directory.");
                     return true;
