@@ -17,10 +17,10 @@ namespace AGIdentify
                 return 1;
             }
 
-            AgiChecker AgiChecker = new AgiChecker();
+            AgiChecker checker = new AgiChecker();
             if (Directory.Exists(args[0]))
             {
-                AgiChecker.detect(args[0]);
+                checker.detect(args[0]);
             }
             return 0;
         }
