@@ -36,8 +36,7 @@ namespace AGIdentify
             string listFile = File.Exists("sierragi.txt") ? "sierragi.txt" : Path.Combine(appPath, "sierragi.txt");
             if (File.Exists(listFile))
             {
-                var s = File.ReadAllText(listFile);
-                foreach (string t in s.Split(new[] {"\r\n", "\n"}, StringSplitOptions.None))
+                foreach (string t in File.ReadAllText(listFile).Split(new[] {"\r\n", "\n"}, StringSplitOptions.None))
                 {
                     // Fields are name, version, interpreter, year, file and checksum; rows with
                     // fewer than six, such as blank lines, are skipped and any extra fields are
